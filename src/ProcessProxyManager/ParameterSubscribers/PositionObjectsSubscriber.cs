@@ -1,0 +1,151 @@
+using System;
+using System.Linq;
+using System.Text;
+using System.Xml.Linq;
+using System.Collections;
+using System.Collections.Generic;
+using Lornevia.CommonAndInterfaces.ManagedInterfaces;
+using Lornevia.CommonAndInterfaces.Utility.Parameter.User;
+using Lornevia.CommonAndInterfaces.Utility.PositionObjects;
+
+namespace Lornevia.ViewManagement.ProcessProxy
+{   
+    public class PositionObjectsSubscriber : IPositionObjectsSubscriber, IProxySubscriber, IComponentInfo
+    {
+        private readonly System.IServiceProvider _integrator;
+        
+        private readonly ParameterProxySet _parameterSet;
+
+        readonly StringParameterProxy _positionObjectsXml;
+        readonly BoolParameterProxy _pollPositionObjects;
+        readonly IntParameterProxy _removePostionObject;
+        readonly StringParameterProxy _export2CSI2;
+        readonly StringParameterProxy _export2File;
+
+        private System.Windows.Threading.Dispatcher _dispatcher;
+
+        public System.Windows.Threading.Dispatcher Dispatcher
+        {
+            get { return _dispatcher; }
+            set { _dispatcher = value; }
+        }
+
+        private void RemovePostionObjectValueChangeEvent(object sender, ParameterProxy.ValueChangeEventArgs args)
+        {
+            if (args.changeType == ParameterProxy.ChangeType.DefaultValueChanged)
+                return;
+
+            var removePositionEventArgs = new RemovePositionObjectEventArgs((uint)System.Convert.ToInt32(args.parameterValue));
+            PositionObjectsAdapter.FireOnRemovePositionObjectData(removePositionEventArgs);
+        }
+
+        public string ServerApplicationPrefix { get; set; }
+        public IPositionObjectsAdapter PositionObjectsAdapter { get; internal set; }
+        
+        public void SetupSubscription()
+        {
+            _parameterSet.Unsubscribe();
+
+            _parameterSet.Subscribe(ServerApplicationPrefix);
+            PollPositionObjects();
+        }
+
+        private void PositionObjectsXmlValueChangeEvent(object sender, ParameterProxy.ValueChangeEventArgs args)
+        {
+            if (args.changeType == ParameterProxy.ChangeType.DefaultValueChanged)
+                return;
+
+            var objectsDecoder = new PositionObjectsXmlDecoder(args.parameterValue.ToString());
+
+            if (Dispatcher != null)
+            {
+                Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, (System.Windows.Threading.DispatcherOperationCallback) delegate
+                                                                                                                                                {
+                                                                                                                                                    objectsDecoder.FireOnData(PositionObjectsAdapter);
+                                                                                                                                                    return null;
+                                                                                                                                                }, null);
+            }
+        }
+
+        public void CloseAllSubscriptions()
+        {
+
+        }
+
+        public void PollPositionObjects()
+        {
+            _pollPositionObjects.SetValue(true);
+            _pollPositionObjects.AcceptChanges();
+        }
+
+        public void RemovePositionObject(uint positionObjectUniqueId)
+        {
+            _removePostionObject.SetValue((int)positionObjectUniqueId);
+            _removePostionObject.AcceptChanges();
+        }
+
+        public void AddPositionObject(IPositionObject positionObject)
+        {
+            UpdatePositionObjectsParameter(PositionObjectsUtilities.MakePositionObjectXml(positionObject), _positionObjectsXml);
+        }
+
+        public void UpdatePositionObject(IPositionObject positionObject)
+        {
+            UpdatePositionObjectsParameter(PositionObjectsUtilities.MakePositionObjectXml(positionObject), _positionObjectsXml);
+        }
+
+        public void ExportToCSI2(string list)
+        {
+            _export2CSI2.SetValue(list);
+            _export2CSI2.AcceptChanges();
+        }
+
+        public void ExportToFile(IEnumerable<IViewPositionObject> list)
+        {
+            var positionObjectXml = CreateSelectedtMarkerXElement(list);
+            _export2File.SetValue(positionObjectXml.ToString());
+            _export2File.AcceptChanges();
+        }
+
+        private XElement CreateSelectedtMarkerXElement(IEnumerable<IViewPositionObject> list)
+        {
+            var positionObjectXml = new XElement("Markers",
+                                    from a in list
+                                    select new XElement("Marker",
+                                        new XAttribute("ID", a.Id),
+                                        new XAttribute("UID", a.UniqueIdentifier),
+                                        new XElement("Latitude", a.Latitude),
+                                        new XElement("Longitude", a.Longitude),
+                                        new XElement("AbsoluteDepth", a.AbsoluteDepth),
+                                        new XElement("Comment", a.Comments ?? string.Empty)));
+            return positionObjectXml;
+        }
+
+        internal void UpdatePositionObjectsParameter(string positionObjectXml, IStringParameterProxy positionObjectsXml)
+        {
+            var xmlStringBuilder = new StringBuilder(100);
+            xmlStringBuilder.Append("<Objects>");
+            xmlStringBuilder.Append(positionObjectXml);
+            xmlStringBuilder.Append("</Objects>");
+            positionObjectsXml.SetValue(xmlStringBuilder.ToString());
+            positionObjectsXml.AcceptChanges();
+        }
+
+        #region IComponentInfo Members
+        public string Name { get; set; }
+        public int Id { get; set; }
+        public string Description { get; set; }
+
+        public IEnumerable Children
+        {
+            get { return null; }
+        }
+
+        public object GetChildByName(string child)
+        {
+            return null;
+        }
+
+        #endregion
+    }
+}

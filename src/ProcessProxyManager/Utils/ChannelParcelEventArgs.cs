@@ -1,0 +1,4 @@
+namespace Lornevia.ViewManagement.ProcessProxy
+{
+    public delegate void ChannelParcelHandler(object sender, ChannelParcelEventArgs e);
+}

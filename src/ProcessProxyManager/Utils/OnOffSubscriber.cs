@@ -1,0 +1,12 @@
+using Lornevia.CommonAndInterfaces.ManagedInterfaces;
+using Lornevia.CommonAndInterfaces.Interop.Parameter2;
+using Lornevia.CommonAndInterfaces.Utility.Parameter.User;
+using Lornevia.CommonAndInterfaces.Parameter.Types;
+
+namespace Lornevia.ViewManagement.ProcessProxy
+{
+    public interface IOnOffSubscriber : IOnOffOperation, IProxySubscriber, IComponentInfo
+    {
+        IOnOffAdapter OnOffAdapter { get; }
+    }
+}

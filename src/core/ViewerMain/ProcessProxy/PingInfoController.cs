@@ -1,0 +1,96 @@
+using Lornevia.CommonAndInterfaces.ManagedInterfaces;
+using Lornevia.CommonAndInterfaces.Utility.Logging;
+using Lornevia.CommonAndInterfaces.Utility.Parameter.User;
+using Lornevia.CommonAndInterfaces.GeoTransform;
+
+namespace Lornevia.ViewManagement.ProcessProxy
+{
+    public class PingInfoController
+    {
+        private ParameterProxySet _localParameterProxySet;
+        private ParameterProxySet _serverParameterProxySet;
+        private string ApplicationSourceName { get; set; }
+
+        private readonly IntParameterProxy _pingNumberParameter = new IntParameterProxy();
+        private readonly DoubleParameterProxy _viewRangeParameter = new DoubleParameterProxy();
+        private readonly DoubleParameterProxy _requestedViewRangeParameter = new DoubleParameterProxy();
+        private readonly DoubleParameterProxy _maximumSignalValueParameter = new DoubleParameterProxy();
+        private readonly ParameterProxy _pingChannelsParameter = new ParameterProxy();
+        private readonly ParameterProxy _dataset4DisplayParameter = new ParameterProxy();
+        private readonly DoubleArrayParameterProxy _vesselPositionParameter = new DoubleArrayParameterProxy();
+        private readonly DoubleParameterProxy _vesselDepthParameter = new DoubleParameterProxy();
+        private readonly DoubleParameterProxy _vesselHeaveParameter = new DoubleParameterProxy();
+        private readonly DoubleParameterProxy _vesselMruHeadingParameter = new DoubleParameterProxy();
+        private readonly DoubleParameterProxy _vesselRollParameter = new DoubleParameterProxy();
+        private readonly DoubleParameterProxy _vesselPitchParameter = new DoubleParameterProxy();
+        private readonly DoubleParameterProxy _transducerOffsetX = new DoubleParameterProxy();
+        private readonly DoubleParameterProxy _transducerOffsetY = new DoubleParameterProxy();
+        private readonly DoubleParameterProxy _transducerOffsetZ = new DoubleParameterProxy();
+
+        public PingInfoController(IProcessProxyManager processProxyManager)
+        {
+            ApplicationSourceName = "local";
+            processProxyManager.ActiveSourceApplicationChanged +=
+                pingInfoController_ActiveSourceApplicationChanged;
+        }
+
+        ~PingInfoController()
+        {
+            ProcessProxyManager.Instance.ActiveSourceApplicationChanged -=
+                pingInfoController_ActiveSourceApplicationChanged;
+
+            if (_localParameterProxySet != null)
+            {
+                _localParameterProxySet.Unsubscribe();
+                _localParameterProxySet = null;
+            }
+            if (_serverParameterProxySet != null)
+            {
+                _serverParameterProxySet.Unsubscribe();
+                _serverParameterProxySet = null;
+            }
+        }
+
+        private void _pingNumberParameter_ValueChangeEvent(object sender, ParameterProxy.ValueChangeEventArgs args)
+        {
+            try
+            {
+                int value = (int)args.parameterValue;
+                var eventArgs = new PingInfoEventArgs(value);
+                eventArgs.Range = _requestedViewRangeParameter.GetValue();
+                var vesselPosition = _vesselPositionParameter.GetValue();
+                if (vesselPosition != null && vesselPosition.Length >= 2)
+                {
+                    eventArgs.VesselLatitude = Helpers.ToRadians(vesselPosition[0]);
+                    eventArgs.VesselLongitude = Helpers.ToRadians(vesselPosition[1]);
+                }
+                eventArgs.VesselDepth = _vesselDepthParameter.GetValue();
+                eventArgs.VesselHeading = Helpers.ToRadians(_vesselMruHeadingParameter.GetValue());
+                eventArgs.VesselRoll = Helpers.ToRadians(_vesselRollParameter.GetValue());
+                eventArgs.VesselPitch = Helpers.ToRadians(_vesselPitchParameter.GetValue());
+                eventArgs.TransducerOffset = new Vector3(
+                    _transducerOffsetX.GetValue(),
+                    _transducerOffsetY.GetValue(),
+                    _transducerOffsetZ.GetValue());
+                eventArgs.MaximumSignalValue = _maximumSignalValueParameter.GetValue();
+
+                ProcessProxyManager.Instance.OnPingInfoEvent(eventArgs);
+            }
+            catch (System.Exception ex)
+            {
+                MsgLog.LogDebugMessage(ex.Message);
+                throw;
+            }
+        }
+
+        private void pingInfoController_ActiveSourceApplicationChanged(string applicationSourceName)
+        {
+            ApplicationSourceName = applicationSourceName;
+            if (_serverParameterProxySet != null)
+            {
+                _serverParameterProxySet.Unsubscribe();
+                _serverParameterProxySet.Subscribe(applicationSourceName);
+            }
+        }
+    }
+}
