@@ -3,20 +3,12 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using Lornevia.CommonAndInterfaces.Interop.DownBeamDetections;
-using Lornevia.CommonAndInterfaces.Interop.Global;
 using Lornevia.CommonAndInterfaces.Interop.Object;
-using Lornevia.CommonAndInterfaces.Interop.Ping;
 using Lornevia.CommonAndInterfaces.Interop.PaletteControl;
 using Lornevia.CommonAndInterfaces.Interop.Parameter2;
 using Lornevia.CommonAndInterfaces.Interop.ProcessingManagement;
 using Lornevia.CommonAndInterfaces.Interop.RemoteCommandManagement;
-using Lornevia.CommonAndInterfaces.Interop.RemoteCommandManagement.DataServer;
-using Lornevia.CommonAndInterfaces.Interop.RemoteCommandManagement.RemoteDataServer;
-using Lornevia.CommonAndInterfaces.Interop.Sa;
-using Lornevia.ViewManagement.ProcessProxy.DataServer;
 using Lornevia.ViewManagement.ProcessProxy.Utils;
-using Lornevia.CommonAndInterfaces.Interop.ViewEvents;
 using Lornevia.CommonAndInterfaces.ManagedInterfaces;
 using Lornevia.CommonAndInterfaces.Utility;
 using Lornevia.CommonAndInterfaces.Utility.Parameter.Provider;
@@ -65,6 +57,7 @@ namespace Lornevia.ViewManagement.ProcessProxy
             ComponentDescription = "Proxy/adapter between the Process and the views";
             _ownShip = new OwnShip(this);
             _pingInfoController = new PingInfoController(this);
+            Dispatcher = Dispatcher.CurrentDispatcher;
         }
 
         public ProcessProxyManager(IServiceProvider integrator)
@@ -359,6 +352,19 @@ namespace Lornevia.ViewManagement.ProcessProxy
             }
         }
 
+        protected override bool OnAcquireServices()
+        {
+            SetupParameters();
+            _parameterProxySet = new ParameterProxySet(ParameterServer);
+            _pingExecutedParameter = new ParameterProxy();
+            _parameterProxySet.Add(_operationParameter.Initialize("SystemManager/OperationMode"));
+            _parameterProxySet.Add(_pingExecutedParameter.Initialize("PingManager/PingExecuted"));
+            _operationParameter.ValueChangeEvent += OperationParameterValueChangeEvent;
+            _pingExecutedParameter.ValueChangeEvent += PingExecutedParameter_ValueChangeEvent;
+            InvokeServicesAcquired();
+            return true;
+        }
+
         protected override bool OnLoadConfiguration()
         {
             InvokeConfigurationLoaded();
@@ -477,7 +483,7 @@ namespace Lornevia.ViewManagement.ProcessProxy
                 return;
             object serviceObject = null;
             Guid iid = typeof(IProcessedDataPublisher).GUID;
-            ((IObjectServiceProvider)remoteApp).QueryService(ref iid, ref serviceObject);
+            ((IObjectServiceProvider)remoteApp).QueryService(ref iid, out serviceObject);
             ServiceFactory.RemoteSonarProcessingMgr = serviceObject as IProcessedDataPublisher;
 
             NotifySubscribersActiveSourceApplicationChanged(remoteApp);

@@ -24,6 +24,33 @@ namespace Lornevia.ViewManagement.ProcessProxy
 
         private System.Windows.Threading.Dispatcher _dispatcher;
 
+        public PositionObjectsSubscriber(System.IServiceProvider integrator, System.Windows.Threading.Dispatcher dispatcher)
+        {
+            _integrator = integrator;
+            Dispatcher = dispatcher;
+            PositionObjectsAdapter = new PositionObjectsAdapter(this);
+
+            Name = "PositionObjectsSubscriber";
+            Description = "Position Objects Subscriber";
+            ServerApplicationPrefix = "local";
+
+            _positionObjectsXml = new StringParameterProxy();
+            _pollPositionObjects = new BoolParameterProxy();
+            _removePostionObject = new IntParameterProxy();
+            _export2CSI2 = new StringParameterProxy();
+            _export2File = new StringParameterProxy();
+
+            _parameterSet = new ParameterProxySet(ServiceFactory.ParameterServer(_integrator));
+            _parameterSet.Add(_positionObjectsXml.Initialize("PositionObjectsManager/PositionObjects"));
+            _parameterSet.Add(_pollPositionObjects.Initialize("PositionObjectsManager/PollPositionObjects"));
+            _parameterSet.Add(_removePostionObject.Initialize("PositionObjectsManager/RemovePositionObject"));
+            _parameterSet.Add(_export2CSI2.Initialize("PositionObjectsManager/ExportToCSI2"));
+            _parameterSet.Add(_export2File.Initialize("PositionObjectsManager/ExportToFile"));
+
+            _positionObjectsXml.ValueChangeEvent += PositionObjectsXmlValueChangeEvent;
+            _removePostionObject.ValueChangeEvent += RemovePostionObjectValueChangeEvent;
+        }
+
         public System.Windows.Threading.Dispatcher Dispatcher
         {
             get { return _dispatcher; }

@@ -2,7 +2,6 @@ using Lornevia.CommonAndInterfaces.ManagedInterfaces;
 using Lornevia.CommonAndInterfaces.Utility.Parameter.User;
 using Lornevia.CommonAndInterfaces.Interop.Parameter2;
 
-using Lornevia.CommonAndInterfaces.Parameter.Types;
 
 
 namespace Lornevia.ViewManagement.ProcessProxy

@@ -5,8 +5,6 @@ using Lornevia.CommonAndInterfaces.ManagedInterfaces;
 using Lornevia.CommonAndInterfaces.Utility.Parameter.User;
 using System.Collections.Concurrent;
 using Lornevia.CommonAndInterfaces.Interop.Parameter2;
-using Lornevia.CommonAndInterfaces.Parameter.Types;
-using Lornevia.CommonAndInterfaces.Interop.ParameterStreamPipe;
 using Lornevia.CommonAndInterfaces.Interop.Object;
 
 using Lornevia.CommonAndInterfaces.GeoTransform;

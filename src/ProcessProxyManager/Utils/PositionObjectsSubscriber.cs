@@ -4,7 +4,6 @@ using Lornevia.CommonAndInterfaces.ManagedInterfaces;
 using Lornevia.CommonAndInterfaces.Interop.Parameter2;
 using Lornevia.CommonAndInterfaces.Utility.Parameter.User;
 using System.Collections.Generic;
-using Lornevia.CommonAndInterfaces.Parameter.Types;
 
 
 namespace Lornevia.ViewManagement.ProcessProxy

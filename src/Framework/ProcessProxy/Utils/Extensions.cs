@@ -16,7 +16,7 @@ namespace Lornevia.ViewManagement.ProcessProxy.Utils
         /// </summary>
         /// <param name="listToClone">List to clone.</param>
         /// <returns>Copy of the list given.</returns>
-        public static IList<T> Clone<T>(this IList<T> listToClone) where T : ICloneable
+        public static List<T> Clone<T>(this IList<T> listToClone) where T : ICloneable
         {
             return listToClone.Select(item => (T)item.Clone()).ToList();
         }
