@@ -69,7 +69,9 @@ namespace Lornevia.ViewManagement.ProcessProxy.Tests
         /// </summary>
         public static void Flush()
         {
-            Dispatcher.Invoke(DispatcherPriority.Background, new Action(() => { }));
+            var done = new ManualResetEvent(false);
+            Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => done.Set()));
+            done.WaitOne();
         }
     }
 }

@@ -97,7 +97,7 @@ namespace Lornevia.ViewManagement.ProcessProxy
             if (args.parameterValue == null) return;
             if (args.changeType == ParameterProxy.ChangeType.Update)
             {
-                SaAlarmAdapter.FireOnBottomProfilesCausingAlarmChange((string)args.parameterValue);
+                SaAlarmAdapter.FireOnBottomAlarmProfileActivationChange((string)args.parameterValue);
             }
         }
 
