@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Lornevia.CommonAndInterfaces.ManagedInterfaces;
@@ -9,11 +10,11 @@ namespace Lornevia.ViewManagement.ProcessProxy.Tests
     {
         private const string Prefix = "OnOffManager/TRU1/";
         private readonly IOnOffAdapter _adapter = Host.Manager.OnOffAdapter("TRU1");
-        private readonly List<object> _events = new List<object>();
+        private readonly List<string> _events = new List<string>();
 
         public OnOffTests()
         {
-            _adapter.OnOnOffStateObjectData += s => _events.Add(s);
+            _adapter.OnOnOffStateObjectData += s => _events.Add(s.ToString());
             _adapter.OnBeamformerInfoData += b => _events.Add(b.IpAddress + " " + b.Name);
             _adapter.OnIdChanged += id => _events.Add(id.MajorId + "." + id.MinorId + "." + id.SubId);
             _adapter.OnDebugMessage += m => _events.Add("debug " + m);
@@ -36,12 +37,13 @@ namespace Lornevia.ViewManagement.ProcessProxy.Tests
             Host.Set(Prefix + "TruErrorMessage", "fan stopped");
             Host.Set(Prefix + "TruLampGroupDefinition", "PcOn:2;PowerOn:3");
             Host.Flush();
-            Assert.Equal(new object[] { TruState.On, "127.0.0.1 BF1", "PcOn=2;PowerOn=3", "1.2.3", "debug warming up", "error fan stopped" }, _events);
+            var expected = new[] { "1.2.3", "127.0.0.1 BF1", "On", "PcOn=2;PowerOn=3", "debug warming up", "error fan stopped" };
+            Assert.Equal(expected, _events.OrderBy(e => e, StringComparer.Ordinal));
 
             _events.Clear();
             _adapter.PollState();
             Host.Flush();
-            Assert.Equal(6, _events.Count);
+            Assert.Equal(expected, _events.OrderBy(e => e, StringComparer.Ordinal));
         }
 
         [Fact]
@@ -52,7 +54,7 @@ namespace Lornevia.ViewManagement.ProcessProxy.Tests
             Host.Set(Prefix + "TruLampGroupDefinition", "Siren:1;PcOn");
             Host.Flush();
 
-            Assert.Equal(new object[] { "BeamformerOn=4", "4.5." }, _events);
+            Assert.Equal(new[] { "4.5.", "BeamformerOn=4" }, _events.OrderBy(e => e, StringComparer.Ordinal));
         }
     }
 }

@@ -355,6 +355,8 @@ namespace Lornevia.ViewManagement.ProcessProxy
         protected override bool OnAcquireServices()
         {
             SetupParameters();
+            _ownShip.SetupParameters();
+            _pingInfoController.SetupParameters();
             _parameterProxySet = new ParameterProxySet(ParameterServer);
             _pingExecutedParameter = new ParameterProxy();
             _parameterProxySet.Add(_operationParameter.Initialize("SystemManager/OperationMode"));

@@ -44,6 +44,51 @@ namespace Lornevia.ViewManagement.ProcessProxy.Utils
             }
         }
 
+        /// <summary>
+        /// Builds the vessel parameters and subscribes them to the source application.
+        /// </summary>
+        internal void SetupParameters()
+        {
+            _vesselPingPositionParameter = new DoubleArrayParameterProxy();
+            _vesselLatitudeParameter = new DoubleParameterProxy();
+            _vesselLongitudeParameter = new DoubleParameterProxy();
+            _vesselDepthParameter = new DoubleParameterProxy();
+            _vesselHeaveParameter = new DoubleParameterProxy();
+            _vesselMruHeadingParameter = new DoubleParameterProxy();
+            _vesselRollParameter = new DoubleParameterProxy();
+            _vesselPitchParameter = new DoubleParameterProxy();
+            _transduserOffsetX = new DoubleParameterProxy();
+            _transduserOffsetY = new DoubleParameterProxy();
+            _transduserOffsetZ = new DoubleParameterProxy();
+
+            _serverParameterProxySet = new ParameterProxySet(ParameterServer);
+            _serverParameterProxySet.Add(_vesselPingPositionParameter.Initialize("Vessel/PingPosition"));
+            _serverParameterProxySet.Add(_vesselLatitudeParameter.Initialize("Vessel/Latitude"));
+            _serverParameterProxySet.Add(_vesselLongitudeParameter.Initialize("Vessel/Longitude"));
+            _serverParameterProxySet.Add(_vesselDepthParameter.Initialize("Vessel/Depth"));
+            _serverParameterProxySet.Add(_vesselHeaveParameter.Initialize("Vessel/Heave"));
+            _serverParameterProxySet.Add(_vesselMruHeadingParameter.Initialize("Vessel/MruHeading"));
+            _serverParameterProxySet.Add(_vesselRollParameter.Initialize("Vessel/Roll"));
+            _serverParameterProxySet.Add(_vesselPitchParameter.Initialize("Vessel/Pitch"));
+            _serverParameterProxySet.Add(_transduserOffsetX.Initialize("Vessel/TransducerOffsetX"));
+            _serverParameterProxySet.Add(_transduserOffsetY.Initialize("Vessel/TransducerOffsetY"));
+            _serverParameterProxySet.Add(_transduserOffsetZ.Initialize("Vessel/TransducerOffsetZ"));
+
+            _vesselPingPositionParameter.ValueChangeEvent += VesselPingPositionValueChangeEvent;
+            _vesselLatitudeParameter.ValueChangeEvent += VesselLatitudeChangedEvent;
+            _vesselLongitudeParameter.ValueChangeEvent += VesselLongitudeChangedEvent;
+            _vesselDepthParameter.ValueChangeEvent += VesselDepthParameter_ValueChangeEvent;
+            _vesselHeaveParameter.ValueChangeEvent += OnDataChangeHeaveCallback;
+            _vesselMruHeadingParameter.ValueChangeEvent += OnDataChangeHeadingCallback;
+            _vesselRollParameter.ValueChangeEvent += OnDataChangeRollCallback;
+            _vesselPitchParameter.ValueChangeEvent += OnDataChangePitchCallback;
+            _transduserOffsetX.ValueChangeEvent += OnDataChangeTransducerOffsetXCallback;
+            _transduserOffsetY.ValueChangeEvent += OnDataChangeTransducerOffsetYCallback;
+            _transduserOffsetZ.ValueChangeEvent += OnDataChangeTransducerOffsetZCallback;
+
+            _serverParameterProxySet.Subscribe(ApplicationSourceName);
+        }
+
         private void VesselLatitudeChangedEvent(Object sender, Lornevia.CommonAndInterfaces.Utility.Parameter.User.ParameterProxy.ValueChangeEventArgs args)
         {
             _vesselLatitude = _vesselLatitudeParameter.GetValue();

@@ -51,6 +51,34 @@ namespace Lornevia.ViewManagement.ProcessProxy
             }
         }
 
+        /// <summary>
+        /// Builds the display parameters (on Local) and the ping's figures (on the source application).
+        /// </summary>
+        internal void SetupParameters()
+        {
+            var parameterServer = ProcessProxyManager.Instance.ParameterServer;
+
+            _localParameterProxySet = new ParameterProxySet(parameterServer);
+            _localParameterProxySet.Add(_requestedViewRangeParameter.Initialize("Display/RequestedViewRange"));
+            _localParameterProxySet.Add(_maximumSignalValueParameter.Initialize("View Proxy Manager/MaximumSignalValue"));
+            _localParameterProxySet.Subscribe("Local");
+
+            // The ping number comes last, so that its handler reads the figures of the same subscription.
+            _serverParameterProxySet = new ParameterProxySet(parameterServer);
+            _serverParameterProxySet.Add(_vesselPositionParameter.Initialize("Vessel/PingPosition"));
+            _serverParameterProxySet.Add(_vesselDepthParameter.Initialize("Vessel/Depth"));
+            _serverParameterProxySet.Add(_vesselMruHeadingParameter.Initialize("Vessel/MruHeading"));
+            _serverParameterProxySet.Add(_vesselRollParameter.Initialize("Vessel/Roll"));
+            _serverParameterProxySet.Add(_vesselPitchParameter.Initialize("Vessel/Pitch"));
+            _serverParameterProxySet.Add(_transducerOffsetX.Initialize("Vessel/TransducerOffsetX"));
+            _serverParameterProxySet.Add(_transducerOffsetY.Initialize("Vessel/TransducerOffsetY"));
+            _serverParameterProxySet.Add(_transducerOffsetZ.Initialize("Vessel/TransducerOffsetZ"));
+            _serverParameterProxySet.Add(_pingNumberParameter.Initialize("PingManager/PingNumber"));
+
+            _pingNumberParameter.ValueChangeEvent += _pingNumberParameter_ValueChangeEvent;
+            _serverParameterProxySet.Subscribe(ApplicationSourceName);
+        }
+
         private void _pingNumberParameter_ValueChangeEvent(object sender, ParameterProxy.ValueChangeEventArgs args)
         {
             try
