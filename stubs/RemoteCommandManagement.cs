@@ -41,9 +41,15 @@ namespace Lornevia.CommonAndInterfaces.Interop.RemoteCommandManagement
     {
         private readonly List<IDataSourceObserver> _observers = new List<IDataSourceObserver>();
 
+        /// <summary>
+        /// Adds an observer; one added again is still told once.
+        /// </summary>
         public void AddDataSourceObserver(IDataSourceObserver observer)
         {
-            _observers.Add(observer);
+            if (!_observers.Contains(observer))
+            {
+                _observers.Add(observer);
+            }
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Design;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Threading;
 using Lornevia.CommonAndInterfaces.Interop.Parameter2;
@@ -62,6 +63,18 @@ namespace Lornevia.ViewManagement.ProcessProxy.Tests
         public static void Set(string name, object value)
         {
             ParameterServer.SetValue("Local", name, value);
+        }
+
+        /// <summary>
+        /// The bytes of a sequential structure, as the processing managers publish them.
+        /// </summary>
+        public static byte[] Bytes(object value)
+        {
+            var bytes = new byte[Marshal.SizeOf(value)];
+            var handle = GCHandle.Alloc(bytes, GCHandleType.Pinned);
+            Marshal.StructureToPtr(value, handle.AddrOfPinnedObject(), false);
+            handle.Free();
+            return bytes;
         }
 
         /// <summary>
