@@ -93,8 +93,7 @@ namespace Lornevia.CommonAndInterfaces.Interop.ProcessingManagement
         /// Delivers a buffer to each open subscription whose string begins with <paramref name="dataTypeAndKey"/>,
         /// e.g. "TvgData,ChannelID=Ch1" or "BottomProfile,FanID=Port".
         /// </summary>
-        /// <returns>The number of subscriptions that received it.</returns>
-        public int Publish(string dataTypeAndKey, byte[] buffer)
+        public void Publish(string dataTypeAndKey, byte[] buffer)
         {
             List<KeyValuePair<int, IProcessedDataSubscriber>> targets;
             lock (_lock)
@@ -108,7 +107,6 @@ namespace Lornevia.CommonAndInterfaces.Interop.ProcessingManagement
             {
                 target.Value.NotifyDataChanged(target.Key, buffer.Length, buffer);
             }
-            return targets.Count;
         }
     }
 }

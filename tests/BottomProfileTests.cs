@@ -34,7 +34,7 @@ namespace Lornevia.ViewManagement.ProcessProxy.Tests
             Assert.Equal(new[] { 9.0, 1.0, 12.5, 80.25 }, new[] { profile.PingNumber, profile.NumberOfPoints, profile.Ranges[0], profile.Depths[0] });
 
             Host.Set("SaBottomProfileManager/Profiles", new[] { "Starboard" });
-            Assert.Equal(0, Host.ProcessingManager.Publish("BottomProfile,FanID=Port", Profile(10, 1, 1)));
+            Assert.DoesNotContain("BottomProfile,FanID=Port", Host.ProcessingManager.Subscriptions.Values);
             Assert.Equal(2, changes);
         }
 
