@@ -2,7 +2,6 @@
 // the base of the components that the viewer's component manager hosts, and the parameters they publish.
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using Lornevia.CommonAndInterfaces.Interop.Parameter2;
 using Lornevia.CommonAndInterfaces.Utility.Parameter.User;
 
@@ -33,7 +32,6 @@ namespace Lornevia.CommonAndInterfaces.Utility.Parameter.Provider
     public abstract class ParameterProviderComponent
     {
         private const string LocalApplication = "Local";
-        private readonly List<DoubleParameter> _parameters = new List<DoubleParameter>();
 
         public string ComponentName { get; protected set; }
         public string ComponentDescription { get; protected set; }
@@ -44,7 +42,6 @@ namespace Lornevia.CommonAndInterfaces.Utility.Parameter.Provider
         public bool AcquireServices(IServiceProvider integrator)
         {
             Integrator = integrator;
-            _parameters.ForEach(Publish);
             return OnAcquireServices();
         }
 
@@ -102,15 +99,9 @@ namespace Lornevia.CommonAndInterfaces.Utility.Parameter.Provider
         #endregion
 
         /// <summary>
-        /// Adds a provided parameter; it is published as soon as the parameter server is known.
+        /// Publishes a provided parameter's default on the parameter server, when the component has one.
         /// </summary>
         protected void Add(DoubleParameter parameter)
-        {
-            _parameters.Add(parameter);
-            Publish(parameter);
-        }
-
-        private void Publish(DoubleParameter parameter)
         {
             var server = Integrator == null ? null : Integrator.GetService(typeof(IParameterServerDN)) as IParameterServerDN;
             if (server != null)
