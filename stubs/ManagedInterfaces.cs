@@ -50,6 +50,7 @@ namespace Lornevia.CommonAndInterfaces.ManagedInterfaces
     /// <summary>
     /// The viewer's skin manager.
     /// </summary>
+    [Guid("6A0C3E21-5B7D-4F02-9E41-2C1D7B8A9F05")]
     public interface ISkinManager
     {
     }

@@ -2,6 +2,7 @@
 // a publisher of processed data that keeps subscriptions by cookie and delivers published buffers to them.
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.InteropServices;
 
 namespace Lornevia.CommonAndInterfaces.Interop.ProcessingManagement
 {
@@ -16,6 +17,7 @@ namespace Lornevia.CommonAndInterfaces.Interop.ProcessingManagement
     /// <summary>
     /// Publishes processed data to subscriptions described by a string such as "TvgData,ChannelID=Ch1,...".
     /// </summary>
+    [Guid("6A0C3E21-5B7D-4F02-9E41-2C1D7B8A9F01")]
     public interface IProcessedDataPublisher
     {
         void OpenSubscription(string subscription, IProcessedDataSubscriber subscriber, ref int cookie);
@@ -26,6 +28,7 @@ namespace Lornevia.CommonAndInterfaces.Interop.ProcessingManagement
     /// <summary>
     /// The sonar processing manager.
     /// </summary>
+    [Guid("6A0C3E21-5B7D-4F02-9E41-2C1D7B8A9F02")]
     public interface ISonarProcessingMgr
     {
     }
@@ -33,6 +36,7 @@ namespace Lornevia.CommonAndInterfaces.Interop.ProcessingManagement
     /// <summary>
     /// The bottom profile manager.
     /// </summary>
+    [Guid("6A0C3E21-5B7D-4F02-9E41-2C1D7B8A9F03")]
     public interface IBottomProfileManager
     {
     }

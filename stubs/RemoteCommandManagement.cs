@@ -2,6 +2,7 @@
 // the manager that says which application is the active data source, and a remote application.
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using Lornevia.CommonAndInterfaces.Interop.Object;
 using Lornevia.CommonAndInterfaces.Interop.ProcessingManagement;
 
@@ -21,6 +22,7 @@ namespace Lornevia.CommonAndInterfaces.Interop.RemoteCommandManagement
     /// <summary>
     /// Keeps the observers of the active data source.
     /// </summary>
+    [Guid("6A0C3E21-5B7D-4F02-9E41-2C1D7B8A9F04")]
     public interface IDataSourceManager
     {
         void AddDataSourceObserver(IDataSourceObserver observer);

@@ -1,3 +1,4 @@
+using Lornevia.CommonAndInterfaces.Interop.RemoteCommandManagement;
 using Lornevia.CommonAndInterfaces.ManagedInterfaces;
 using Lornevia.ViewManagement.ProcessProxy.Utils;
 using Xunit;
@@ -16,6 +17,7 @@ namespace Lornevia.ViewManagement.ProcessProxy.Tests
             var skinManager = new SkinManager();
             Host.Integrator.AddService(typeof(ISkinManager), skinManager);
             Host.ParameterServer.AddService<ISkinManager>(skinManager);
+            Host.ParameterServer.AddService<IDataSourceManager>(Host.DataSourceManager);
             var locator = Host.Manager.ServiceLocator;
             locator.Register<ISkinManager>(skinManager);
 
@@ -23,6 +25,7 @@ namespace Lornevia.ViewManagement.ProcessProxy.Tests
             Assert.Same(Host.ProcessingManager, Host.Manager.BottomProfileManager);
             Assert.Same(skinManager, Host.Manager.SkinManager);
             Assert.Same(skinManager, WinsonHelper.GetService<ISkinManager>(Host.Manager.ParameterServer));
+            Assert.Same(Host.DataSourceManager, WinsonHelper.GetService<IDataSourceManager>(Host.Manager.ParameterServer));
             Assert.Same(skinManager, locator.Resolve<ISkinManager>());
             Assert.Null(locator.Resolve<IOwnShip>());
         }
