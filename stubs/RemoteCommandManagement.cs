@@ -26,6 +26,7 @@ namespace Lornevia.CommonAndInterfaces.Interop.RemoteCommandManagement
     public interface IDataSourceManager
     {
         void AddDataSourceObserver(IDataSourceObserver observer);
+        void RemoveDataSourceObserver(IDataSourceObserver observer);
     }
 
     /// <summary>
@@ -52,6 +53,14 @@ namespace Lornevia.CommonAndInterfaces.Interop.RemoteCommandManagement
             {
                 _observers.Add(observer);
             }
+        }
+
+        /// <summary>
+        /// Removes an observer; it is told no more.
+        /// </summary>
+        public void RemoveDataSourceObserver(IDataSourceObserver observer)
+        {
+            _observers.Remove(observer);
         }
 
         /// <summary>

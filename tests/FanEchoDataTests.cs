@@ -66,6 +66,22 @@ namespace Lornevia.ViewManagement.ProcessProxy.Tests
         }
 
         [Fact]
+        public void DisposedControllerReleasesItsFanAndParameterSubscriptions()
+        {
+            Host.Set("PingManager/PingChannels", new[] { "FanD" });
+            var controller = new FanSubscriptionController();
+            controller.Subscribe(new[] { new FanInfo { Name = "Fan", Beams = new List<string> { "FanD" } } }, 30.0);
+            Assert.Single(TvgSubscriptions());
+            var viewRange = controller.ViewRange;
+
+            controller.Dispose();
+
+            Assert.Empty(TvgSubscriptions());
+            Host.Set("Display/ViewRange", viewRange + 1.0);
+            Assert.Equal(viewRange, controller.ViewRange);
+        }
+
+        [Fact]
         public void EmptyOrUnknownPacketsAreDroppedAndAnEqualChannelListDoesNotResubscribe()
         {
             var subscriber = new FanSubscriber("Fan");

@@ -409,6 +409,14 @@ namespace Lornevia.ViewManagement.ProcessProxy
             {
                 _paletteSubscriber.PaletteEvent -= PaletteSubscriber_PaletteEvent;
             }
+            if (Integrator != null)
+            {
+                ServiceFactory.DataSourceManager(Integrator).RemoveDataSourceObserver(this);
+            }
+            if (_parameterProxySet != null)
+            {
+                _parameterProxySet.Unsubscribe();
+            }
 
             InvokeProcessStopped();
             return true;

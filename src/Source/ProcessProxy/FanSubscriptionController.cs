@@ -2,12 +2,13 @@ using System.ComponentModel;
 using System.Collections.Generic;
 using Lornevia.CommonAndInterfaces.Utility.Parameter.User;
 using Lornevia.CommonAndInterfaces.ManagedInterfaces;
+using Lornevia.CommonAndInterfaces.Utility.Logging;
 using System.Linq;
 
 
 namespace Lornevia.ViewManagement.ProcessProxy
 {
-    public partial class FanSubscriptionController : INotifyPropertyChanged
+    public partial class FanSubscriptionController : INotifyPropertyChanged, System.IDisposable
     {
         #region Private members
 
@@ -49,7 +50,10 @@ namespace Lornevia.ViewManagement.ProcessProxy
             SetupParameterSystem();
         }
 
-        ~FanSubscriptionController()
+        /// <summary>
+        /// Releases the active source, fan and parameter subscriptions; the owner calls it when done with the controller.
+        /// </summary>
+        public void Dispose()
         {
             // Unsubscribe to active source changes
             ProcessProxyManager.Instance.ActiveSourceApplicationChanged -= processProxyManager_ActiveSourceApplicationChanged;
@@ -244,8 +248,9 @@ namespace Lornevia.ViewManagement.ProcessProxy
                     }                    
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception e)
             {
+                MsgLog.LogDebugMessage("FanSubscriptionController: ping channels change failed: " + e);
             }
         }
 

@@ -5,7 +5,7 @@ using Lornevia.CommonAndInterfaces.GeoTransform;
 
 namespace Lornevia.ViewManagement.ProcessProxy
 {
-    public class PingInfoController
+    public class PingInfoController : System.IDisposable
     {
         private ParameterProxySet _localParameterProxySet;
         private ParameterProxySet _serverParameterProxySet;
@@ -34,7 +34,10 @@ namespace Lornevia.ViewManagement.ProcessProxy
                 pingInfoController_ActiveSourceApplicationChanged;
         }
 
-        ~PingInfoController()
+        /// <summary>
+        /// Releases the active source and parameter subscriptions; the owner calls it when done with the controller.
+        /// </summary>
+        public void Dispose()
         {
             ProcessProxyManager.Instance.ActiveSourceApplicationChanged -=
                 pingInfoController_ActiveSourceApplicationChanged;

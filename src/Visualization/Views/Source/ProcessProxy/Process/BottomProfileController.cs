@@ -44,8 +44,11 @@ namespace Lornevia.ViewManagement.ProcessProxy
         private void ProcessProxyManager_ActiveSourceApplicationChanged(string applicationSourceName)
         {
             ApplicationSourceName = applicationSourceName;
-            _parameterProxySet.Unsubscribe();
-            _parameterProxySet.Subscribe(ApplicationSourceName);
+            if (_parameterProxySet != null)
+            {
+                _parameterProxySet.Unsubscribe();
+                _parameterProxySet.Subscribe(ApplicationSourceName);
+            }
         }
 
         protected string ApplicationSourceName { get; set; }
@@ -65,7 +68,7 @@ namespace Lornevia.ViewManagement.ProcessProxy
         }
 
         /// <summary>
-        /// Closes BottomProfileSubscriber subscription, and removes it from Dictionary _profileDictionary if no subscribers
+        /// Closes BottomProfileSubscriber subscription and removes it from Dictionary _profileDictionary, once it has no subscribers
         /// </summary>
         public void CloseSubscription(string removedProfile)
         {
@@ -73,9 +76,9 @@ namespace Lornevia.ViewManagement.ProcessProxy
             _profileDictionary.TryGetValue(removedProfile, out bsps);
             if (bsps != null)
             {
-                bsps.Unsubscribe();
                 if (!bsps.HasSubscribers)
                 {
+                    bsps.Unsubscribe();
                     _profileDictionary.Remove(removedProfile);
                     bsps = null;
                 }
@@ -94,7 +97,7 @@ namespace Lornevia.ViewManagement.ProcessProxy
                 _profileDictionary.TryGetValue(profileId, out bsps);
                 if (bsps == null)
                 {
-                    bsps = new BottomProfileSubscriber(_processProxyManager.BottomProfileManager, profileId);
+                    bsps = new BottomProfileSubscriber(_processProxyManager != null ? _processProxyManager.BottomProfileManager : _bottomProfileManager, profileId);
                     _profileDictionary.Add(profileId, bsps);
                 }
             }
@@ -128,7 +131,7 @@ namespace Lornevia.ViewManagement.ProcessProxy
                 try
                 {
                     List<string> newCheck = new List<string>(list);
-                    if (newCheck != _availableProfiles) //at the start, this will be true because we set the available profiles as a new list that is empty
+                    if (!newCheck.SequenceEqual(_availableProfiles)) //at the start, this will be true because we set the available profiles as a new list that is empty
                     {
                         eventsubmit = true;
                     }

@@ -90,9 +90,12 @@ namespace Lornevia.ViewManagement.ProcessProxy
                         if (cookie != 0)
                         {
                             ChannelInfo info = new ChannelInfo(channel, validBeamCount, cookie);
-                            _channelDictionary.Add(cookie, info);
+                            lock (syncLocker)
+                            {
+                                _channelDictionary.Add(cookie, info);
+                            }
+                            validBeamCount++;
                         }
-                        validBeamCount++;
                     }
                 }
             }
@@ -140,7 +143,10 @@ namespace Lornevia.ViewManagement.ProcessProxy
 
             if (_channelDictionary != null)
             {
-                _channelDictionary.Clear();
+                lock (syncLocker)
+                {
+                    _channelDictionary.Clear();
+                }
             }
 
             if (_channelList != null)
