@@ -6,11 +6,11 @@ namespace Lornevia.ViewManagement.ProcessProxy
     {
         public BeamformerInfo(string info)
         {
-            string[] ar = info.Split(new[]{':'});
-            if (ar.Length == 2)
+            string[] ipAddressAndName = info.Split(new[]{':'});
+            if (ipAddressAndName.Length == 2)
             {
-                Name = ar[1];
-                IpAddress = ar[0];
+                Name = ipAddressAndName[1];
+                IpAddress = ipAddressAndName[0];
             }
         }
 

@@ -72,15 +72,15 @@ namespace Lornevia.ViewManagement.ProcessProxy
         /// </summary>
         public void CloseSubscription(string removedProfile)
         {
-            BottomProfileSubscriber bsps;
-            _profileDictionary.TryGetValue(removedProfile, out bsps);
-            if (bsps != null)
+            BottomProfileSubscriber profileSubscriber;
+            _profileDictionary.TryGetValue(removedProfile, out profileSubscriber);
+            if (profileSubscriber != null)
             {
-                if (!bsps.HasSubscribers)
+                if (!profileSubscriber.HasSubscribers)
                 {
-                    bsps.Unsubscribe();
+                    profileSubscriber.Unsubscribe();
                     _profileDictionary.Remove(removedProfile);
-                    bsps = null;
+                    profileSubscriber = null;
                 }
             }
         }
@@ -91,17 +91,17 @@ namespace Lornevia.ViewManagement.ProcessProxy
         /// <returns>the BottomProfileSubscriber associated with profileId</returns>
         public BottomProfileSubscriber OpenSubscription(string profileId)
         {
-            BottomProfileSubscriber bsps = null;
+            BottomProfileSubscriber profileSubscriber = null;
             if (_availableProfiles.Contains(profileId))
             {
-                _profileDictionary.TryGetValue(profileId, out bsps);
-                if (bsps == null)
+                _profileDictionary.TryGetValue(profileId, out profileSubscriber);
+                if (profileSubscriber == null)
                 {
-                    bsps = new BottomProfileSubscriber(_processProxyManager != null ? _processProxyManager.BottomProfileManager : _bottomProfileManager, profileId);
-                    _profileDictionary.Add(profileId, bsps);
+                    profileSubscriber = new BottomProfileSubscriber(_processProxyManager != null ? _processProxyManager.BottomProfileManager : _bottomProfileManager, profileId);
+                    _profileDictionary.Add(profileId, profileSubscriber);
                 }
             }
-            return bsps;
+            return profileSubscriber;
         }
 
         public event EventHandler<EventArgs> AvailableBottomProfilesChanged;

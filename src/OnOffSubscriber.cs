@@ -57,29 +57,29 @@ namespace Lornevia.ViewManagement.ProcessProxy
                 return;
 
             var list = new List<ILampGroupDefinition>(5);
-            var ar1 = args.parameterValue.ToString().Split(new []{';'});
-            foreach (var s in ar1)
+            var groupDefinitions = args.parameterValue.ToString().Split(new []{';'});
+            foreach (var groupDefinition in groupDefinitions)
             {
-                var ar2 = s.Split(new[] { ':' });
-                if (ar2.Length == 2)
+                var nameAndCount = groupDefinition.Split(new[] { ':' });
+                if (nameAndCount.Length == 2)
                 {
-                    var n = Convert.ToInt32(ar2[1]);
-                    switch (ar2[0])
+                    var numberOfLamps = Convert.ToInt32(nameAndCount[1]);
+                    switch (nameAndCount[0])
                     {
                         case "WakeUpOnLan": 
-                            list.Add(new LampGroupDefinition(LampGroup.WakeUpOnLan, n)); 
+                            list.Add(new LampGroupDefinition(LampGroup.WakeUpOnLan, numberOfLamps)); 
                             break;
                         case "PcOn": 
-                            list.Add(new LampGroupDefinition(LampGroup.PcOn, n)); 
+                            list.Add(new LampGroupDefinition(LampGroup.PcOn, numberOfLamps)); 
                             break;
                         case "BeamformerServiceOn": 
-                            list.Add(new LampGroupDefinition(LampGroup.BeamformerServiceOn, n)); 
+                            list.Add(new LampGroupDefinition(LampGroup.BeamformerServiceOn, numberOfLamps)); 
                             break;
                         case "PowerOn": 
-                            list.Add(new LampGroupDefinition(LampGroup.PowerOn, n)); 
+                            list.Add(new LampGroupDefinition(LampGroup.PowerOn, numberOfLamps)); 
                             break;
                         case "BeamformerOn":
-                            list.Add(new LampGroupDefinition(LampGroup.BeamformerOn, n));
+                            list.Add(new LampGroupDefinition(LampGroup.BeamformerOn, numberOfLamps));
                             break;
                     }
                 }

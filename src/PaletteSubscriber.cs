@@ -58,21 +58,21 @@ namespace Lornevia.ViewManagement.ProcessProxy
         #region Method to convert tru plalette color table and emits send it to subscribers
         public void NotifyPaletteChanged(int[] saColorTable)
         {
-            Color[] DxColor = new Color[64];
+            Color[] colors = new Color[64];
             byte R, G, B;
-            int temp;
+            int color;
             for (int i = 0; i < 64; i++)
             {
                 //Skip first element in ctable due to special handling for empty channels.
-                temp = saColorTable[(i + 1)];
+                color = saColorTable[(i + 1)];
                 {
-                    R = (byte)(temp & 0xFF);
-                    G = (byte)((temp & 0xFF00) >> 8);
-                    B = (byte)((temp & 0xFF0000) >> 16);
-                    DxColor[i] = Color.FromRgb(R, G, B);
+                    R = (byte)(color & 0xFF);
+                    G = (byte)((color & 0xFF00) >> 8);
+                    B = (byte)((color & 0xFF0000) >> 16);
+                    colors[i] = Color.FromRgb(R, G, B);
                 }
             }
-            PaletteEventArgs paletteArgs = new PaletteEventArgs(DxColor);
+            PaletteEventArgs paletteArgs = new PaletteEventArgs(colors);
             OnPaletteEvent(paletteArgs);
         }
         #endregion

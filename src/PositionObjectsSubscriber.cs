@@ -18,9 +18,9 @@ namespace Lornevia.ViewManagement.ProcessProxy
 
         readonly StringParameterProxy _positionObjectsXml;
         readonly BoolParameterProxy _pollPositionObjects;
-        readonly IntParameterProxy _removePostionObject;
-        readonly StringParameterProxy _export2CSI2;
-        readonly StringParameterProxy _export2File;
+        readonly IntParameterProxy _removePositionObject;
+        readonly StringParameterProxy _exportToCSI2;
+        readonly StringParameterProxy _exportToFile;
 
         private System.Windows.Threading.Dispatcher _dispatcher;
 
@@ -36,19 +36,19 @@ namespace Lornevia.ViewManagement.ProcessProxy
 
             _positionObjectsXml = new StringParameterProxy();
             _pollPositionObjects = new BoolParameterProxy();
-            _removePostionObject = new IntParameterProxy();
-            _export2CSI2 = new StringParameterProxy();
-            _export2File = new StringParameterProxy();
+            _removePositionObject = new IntParameterProxy();
+            _exportToCSI2 = new StringParameterProxy();
+            _exportToFile = new StringParameterProxy();
 
             _parameterSet = new ParameterProxySet(ServiceFactory.ParameterServer(_integrator));
             _parameterSet.Add(_positionObjectsXml.Initialize("PositionObjectsManager/PositionObjects"));
             _parameterSet.Add(_pollPositionObjects.Initialize("PositionObjectsManager/PollPositionObjects"));
-            _parameterSet.Add(_removePostionObject.Initialize("PositionObjectsManager/RemovePositionObject"));
-            _parameterSet.Add(_export2CSI2.Initialize("PositionObjectsManager/ExportToCSI2"));
-            _parameterSet.Add(_export2File.Initialize("PositionObjectsManager/ExportToFile"));
+            _parameterSet.Add(_removePositionObject.Initialize("PositionObjectsManager/RemovePositionObject"));
+            _parameterSet.Add(_exportToCSI2.Initialize("PositionObjectsManager/ExportToCSI2"));
+            _parameterSet.Add(_exportToFile.Initialize("PositionObjectsManager/ExportToFile"));
 
             _positionObjectsXml.ValueChangeEvent += PositionObjectsXmlValueChangeEvent;
-            _removePostionObject.ValueChangeEvent += RemovePostionObjectValueChangeEvent;
+            _removePositionObject.ValueChangeEvent += RemovePositionObjectValueChangeEvent;
         }
 
         public System.Windows.Threading.Dispatcher Dispatcher
@@ -57,7 +57,7 @@ namespace Lornevia.ViewManagement.ProcessProxy
             set { _dispatcher = value; }
         }
 
-        private void RemovePostionObjectValueChangeEvent(object sender, ParameterProxy.ValueChangeEventArgs args)
+        private void RemovePositionObjectValueChangeEvent(object sender, ParameterProxy.ValueChangeEventArgs args)
         {
             if (args.changeType == ParameterProxy.ChangeType.DefaultValueChanged)
                 return;
@@ -107,8 +107,8 @@ namespace Lornevia.ViewManagement.ProcessProxy
 
         public void RemovePositionObject(uint positionObjectUniqueId)
         {
-            _removePostionObject.SetValue((int)positionObjectUniqueId);
-            _removePostionObject.AcceptChanges();
+            _removePositionObject.SetValue((int)positionObjectUniqueId);
+            _removePositionObject.AcceptChanges();
         }
 
         public void AddPositionObject(IPositionObject positionObject)
@@ -123,18 +123,18 @@ namespace Lornevia.ViewManagement.ProcessProxy
 
         public void ExportToCSI2(string list)
         {
-            _export2CSI2.SetValue(list);
-            _export2CSI2.AcceptChanges();
+            _exportToCSI2.SetValue(list);
+            _exportToCSI2.AcceptChanges();
         }
 
         public void ExportToFile(IEnumerable<IViewPositionObject> list)
         {
-            var positionObjectXml = CreateSelectedtMarkerXElement(list);
-            _export2File.SetValue(positionObjectXml.ToString());
-            _export2File.AcceptChanges();
+            var positionObjectXml = CreateSelectedMarkerXElement(list);
+            _exportToFile.SetValue(positionObjectXml.ToString());
+            _exportToFile.AcceptChanges();
         }
 
-        private XElement CreateSelectedtMarkerXElement(IEnumerable<IViewPositionObject> list)
+        private XElement CreateSelectedMarkerXElement(IEnumerable<IViewPositionObject> list)
         {
             var positionObjectXml = new XElement("Markers",
                                     from a in list

@@ -94,20 +94,20 @@ namespace Lornevia.ViewManagement.ProcessProxy
         /// </summary>
         public static IPaletteManager PaletteManager(IServiceProvider serviceProvider)
         {
-            IPaletteManager palettemanager = null;
+            IPaletteManager paletteManager = null;
 
             if (null != serviceProvider)
             {
-                var _GlobalDisplayCtrl = serviceProvider.GetService(typeof(IGlobalDisplayCtrl)) as IGlobalDisplayCtrl;
-                if (null != _GlobalDisplayCtrl)
+                var globalDisplayCtrl = serviceProvider.GetService(typeof(IGlobalDisplayCtrl)) as IGlobalDisplayCtrl;
+                if (null != globalDisplayCtrl)
                 {
                     object obj = null;
-                    _GlobalDisplayCtrl.GetUnitPtr("Palette", ref obj);
-                    palettemanager = obj as IPaletteManager;
+                    globalDisplayCtrl.GetUnitPtr("Palette", ref obj);
+                    paletteManager = obj as IPaletteManager;
                 }
             }
 
-            return palettemanager;
+            return paletteManager;
         }
     }
 }

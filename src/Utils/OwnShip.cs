@@ -124,11 +124,11 @@ namespace Lornevia.ViewManagement.ProcessProxy.Utils
          ///// </summary>
         internal void VesselPingPositionValueChangeEvent(Object sender, Lornevia.CommonAndInterfaces.Utility.Parameter.User.ParameterProxy.ValueChangeEventArgs args)
         {
-            double[] _vesselPingPosition = (double[])args.parameterValue;
-            if ((_vesselPingPosition != null) && (_vesselPingPosition.Length == 2))
+            double[] vesselPingPosition = (double[])args.parameterValue;
+            if ((vesselPingPosition != null) && (vesselPingPosition.Length == 2))
             {
-                LatLongEventArgs latLongEvent = new LatLongEventArgs(Helpers.ToRadians(_vesselPingPosition.First()),
-                    Helpers.ToRadians(_vesselPingPosition.Last()));
+                LatLongEventArgs latLongEvent = new LatLongEventArgs(Helpers.ToRadians(vesselPingPosition.First()),
+                    Helpers.ToRadians(vesselPingPosition.Last()));
                 OnLatLongUpdate(latLongEvent);
             }
         }
@@ -165,12 +165,12 @@ namespace Lornevia.ViewManagement.ProcessProxy.Utils
         {
             get
             {
-                double[] _vesselPingPosition = _vesselPingPositionParameter.GetValue();
+                double[] vesselPingPosition = _vesselPingPositionParameter.GetValue();
 
 
-                if ((_vesselPingPosition != null) && (_vesselPingPosition.Length == 2))
+                if ((vesselPingPosition != null) && (vesselPingPosition.Length == 2))
                 {               
-                    return _vesselPingPosition.First();   
+                    return vesselPingPosition.First();   
                 }
                 
                 return 0.0;
@@ -181,12 +181,12 @@ namespace Lornevia.ViewManagement.ProcessProxy.Utils
         {
             get
             {
-                double[] _vesselPingPosition = _vesselPingPositionParameter.GetValue();
+                double[] vesselPingPosition = _vesselPingPositionParameter.GetValue();
 
 
-                if ((_vesselPingPosition != null) && (_vesselPingPosition.Length == 2))
+                if ((vesselPingPosition != null) && (vesselPingPosition.Length == 2))
                 {
-                    return _vesselPingPosition.Last();
+                    return vesselPingPosition.Last();
                 }
 
                 return 0.0;
