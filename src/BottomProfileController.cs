@@ -80,7 +80,6 @@ namespace Lornevia.ViewManagement.ProcessProxy
                 {
                     profileSubscriber.Unsubscribe();
                     _profileDictionary.Remove(removedProfile);
-                    profileSubscriber = null;
                 }
             }
         }
@@ -126,7 +125,7 @@ namespace Lornevia.ViewManagement.ProcessProxy
                 return;
             }
             IEnumerable<string> list = (string[])args.parameterValue;
-            if (((string[])args.parameterValue).Count() > 0)
+            if (list.Any())
             {
                 try
                 {

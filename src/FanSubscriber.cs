@@ -104,10 +104,8 @@ namespace Lornevia.ViewManagement.ProcessProxy
 
         private string CreateChannelSubscriptionString(string channel, double range)
         {
-            return string.Format("TvgData,{0}={1},{2}=TVGUser,{3}={4},Refresh=true", 
-                "ChannelID", channel,
-                "TVGType", "Range", 
-                range.ToString("F2", CultureInfo.InvariantCulture));
+            return string.Format("TvgData,ChannelID={0},TVGType=TVGUser,Range={1},Refresh=true",
+                channel, range.ToString("F2", CultureInfo.InvariantCulture));
         }
 
         public void UpdateSubscription(double range)
@@ -200,12 +198,12 @@ namespace Lornevia.ViewManagement.ProcessProxy
             }
 
             ChannelParcelEventArgs channelParcelEventArgs = new ChannelParcelEventArgs();
-            channelParcelEventArgs.FanName = (string)Name.Clone();
+            channelParcelEventArgs.FanName = Name;
             channelParcelEventArgs.PingNumber = tvgPowerAngle.PingNumber;
             channelParcelEventArgs.StartIndex = (int)tvgPowerAngle.StartIndex;
             channelParcelEventArgs.TotalNumberOfSamplesForChannel = tvgPowerAngle.TotalValues;
             channelParcelEventArgs.BeamNumber = channelInfo.BeamNumber;
-            channelParcelEventArgs.ChannelName = (string)channelInfo.ChannelName.Clone();
+            channelParcelEventArgs.ChannelName = channelInfo.ChannelName;
             channelParcelEventArgs.BeamsInFan = _channelDictionary.Count;
 
             channelParcelEventArgs.Samples = new short[tvgPowerAngle.AmplitudeValues];

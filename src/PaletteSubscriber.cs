@@ -64,7 +64,7 @@ namespace Lornevia.ViewManagement.ProcessProxy
             for (int i = 0; i < 64; i++)
             {
                 //Skip first element in ctable due to special handling for empty channels.
-                color = saColorTable[(i + 1)];
+                color = saColorTable[i + 1];
                 {
                     R = (byte)(color & 0xFF);
                     G = (byte)((color & 0xFF00) >> 8);

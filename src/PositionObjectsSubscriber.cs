@@ -136,7 +136,7 @@ namespace Lornevia.ViewManagement.ProcessProxy
 
         private XElement CreateSelectedMarkerXElement(IEnumerable<IViewPositionObject> list)
         {
-            var positionObjectXml = new XElement("Markers",
+            return new XElement("Markers",
                                     from a in list
                                     select new XElement("Marker",
                                         new XAttribute("ID", a.Id),
@@ -145,7 +145,6 @@ namespace Lornevia.ViewManagement.ProcessProxy
                                         new XElement("Longitude", a.Longitude),
                                         new XElement("AbsoluteDepth", a.AbsoluteDepth),
                                         new XElement("Comment", a.Comments ?? string.Empty)));
-            return positionObjectXml;
         }
 
         internal void UpdatePositionObjectsParameter(string positionObjectXml, IStringParameterProxy positionObjectsXml)

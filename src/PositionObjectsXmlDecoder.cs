@@ -37,7 +37,7 @@ namespace Lornevia.ViewManagement.ProcessProxy
 
             if (objectNodes != null)
             {
-                var positions = from a in (objectNodes).Cast<XmlNode>()
+                var positions = from a in objectNodes.Cast<XmlNode>()
                                 select new PositionObjectEventArgs(
                                     PositionObjectsUtilities.ConvertToType(a, "type"),
                                     PositionObjectsUtilities.ConvertToInt(a, "id"),

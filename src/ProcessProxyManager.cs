@@ -96,7 +96,7 @@ namespace Lornevia.ViewManagement.ProcessProxy
         /// <value>The integrator.</value>
         public IServiceProvider Integrator
         {
-            get { return (base.Integrator); }
+            get { return base.Integrator; }
             protected set
             {
                 base.Integrator = value;

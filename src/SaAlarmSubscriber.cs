@@ -1,6 +1,6 @@
 namespace Lornevia.ViewManagement.ProcessProxy
 {
-    using global::System;
+    using System;
     using Lornevia.CommonAndInterfaces.ManagedInterfaces;
     using Lornevia.CommonAndInterfaces.Utility.Parameter.User;
     using System.Windows.Threading;

@@ -89,7 +89,7 @@ namespace Lornevia.ViewManagement.ProcessProxy.Utils
             _serverParameterProxySet.Subscribe(ApplicationSourceName);
         }
 
-        private void VesselLatitudeChangedEvent(Object sender, Lornevia.CommonAndInterfaces.Utility.Parameter.User.ParameterProxy.ValueChangeEventArgs args)
+        private void VesselLatitudeChangedEvent(Object sender, ParameterProxy.ValueChangeEventArgs args)
         {
             _vesselLatitude = _vesselLatitudeParameter.GetValue();
             if (_vesselLongitude != Double.MinValue)
@@ -99,7 +99,7 @@ namespace Lornevia.ViewManagement.ProcessProxy.Utils
             }
         }
 
-        private void VesselLongitudeChangedEvent(Object sender, Lornevia.CommonAndInterfaces.Utility.Parameter.User.ParameterProxy.ValueChangeEventArgs args)
+        private void VesselLongitudeChangedEvent(Object sender, ParameterProxy.ValueChangeEventArgs args)
         {
             _vesselLongitude = _vesselLongitudeParameter.GetValue();
             if (_vesselLatitude != Double.MinValue)
@@ -109,11 +109,11 @@ namespace Lornevia.ViewManagement.ProcessProxy.Utils
             }
         }
 
-        private void VesselDepthParameter_ValueChangeEvent(Object sender, Lornevia.CommonAndInterfaces.Utility.Parameter.User.ParameterProxy.ValueChangeEventArgs args)
+        private void VesselDepthParameter_ValueChangeEvent(Object sender, ParameterProxy.ValueChangeEventArgs args)
         {
             if (_vesselDepthParameter.GetValue() != _vesselDepth)
             {
-                _vesselDepth = (double)_vesselDepthParameter.GetValue();
+                _vesselDepth = _vesselDepthParameter.GetValue();
 
                 OnPropertyChanged("Depth");
             }
@@ -122,7 +122,7 @@ namespace Lornevia.ViewManagement.ProcessProxy.Utils
          ///// <summary>
          ///// VesselPingPositionValueChangeEvent
          ///// </summary>
-        internal void VesselPingPositionValueChangeEvent(Object sender, Lornevia.CommonAndInterfaces.Utility.Parameter.User.ParameterProxy.ValueChangeEventArgs args)
+        internal void VesselPingPositionValueChangeEvent(Object sender, ParameterProxy.ValueChangeEventArgs args)
         {
             double[] vesselPingPosition = (double[])args.parameterValue;
             if ((vesselPingPosition != null) && (vesselPingPosition.Length == 2))
@@ -361,7 +361,7 @@ namespace Lornevia.ViewManagement.ProcessProxy.Utils
 
         #region Parameter Callbacks
 
-        private void OnDataChangeHeaveCallback(Object sender, Lornevia.CommonAndInterfaces.Utility.Parameter.User.ParameterProxy.ValueChangeEventArgs e)
+        private void OnDataChangeHeaveCallback(Object sender, ParameterProxy.ValueChangeEventArgs e)
         {
             OnPropertyChanged("Heave");
 
@@ -369,7 +369,7 @@ namespace Lornevia.ViewManagement.ProcessProxy.Utils
             SendUpdateMotionDataEvent();
         }
 
-        private void OnDataChangeHeadingCallback(Object sender, Lornevia.CommonAndInterfaces.Utility.Parameter.User.ParameterProxy.ValueChangeEventArgs e)
+        private void OnDataChangeHeadingCallback(Object sender, ParameterProxy.ValueChangeEventArgs e)
         {
             OnPropertyChanged("Heading");
 
@@ -377,14 +377,14 @@ namespace Lornevia.ViewManagement.ProcessProxy.Utils
             SendUpdateMotionDataEvent();
         }
 
-        private void OnDataChangeRollCallback(Object sender, Lornevia.CommonAndInterfaces.Utility.Parameter.User.ParameterProxy.ValueChangeEventArgs e)
+        private void OnDataChangeRollCallback(Object sender, ParameterProxy.ValueChangeEventArgs e)
         {
             OnPropertyChanged("Roll");
 
             // call the OnMotionDataUpdateEvent
             SendUpdateMotionDataEvent();
         }
-        private void OnDataChangePitchCallback(Object sender, Lornevia.CommonAndInterfaces.Utility.Parameter.User.ParameterProxy.ValueChangeEventArgs e)
+        private void OnDataChangePitchCallback(Object sender, ParameterProxy.ValueChangeEventArgs e)
         {
             OnPropertyChanged("Pitch");
 
@@ -393,17 +393,17 @@ namespace Lornevia.ViewManagement.ProcessProxy.Utils
         }
         #endregion
 
-        private void OnDataChangeTransducerOffsetXCallback(Object sender, Lornevia.CommonAndInterfaces.Utility.Parameter.User.ParameterProxy.ValueChangeEventArgs e)
+        private void OnDataChangeTransducerOffsetXCallback(Object sender, ParameterProxy.ValueChangeEventArgs e)
         {
             OnPropertyChanged("TransduserOffsetX");
         }
 
-        private void OnDataChangeTransducerOffsetYCallback(Object sender, Lornevia.CommonAndInterfaces.Utility.Parameter.User.ParameterProxy.ValueChangeEventArgs e)
+        private void OnDataChangeTransducerOffsetYCallback(Object sender, ParameterProxy.ValueChangeEventArgs e)
         {
             OnPropertyChanged("TransduserOffsetY");
         }
 
-        private void OnDataChangeTransducerOffsetZCallback(Object sender, Lornevia.CommonAndInterfaces.Utility.Parameter.User.ParameterProxy.ValueChangeEventArgs e)
+        private void OnDataChangeTransducerOffsetZCallback(Object sender, ParameterProxy.ValueChangeEventArgs e)
         {
             OnPropertyChanged("TransduserOffsetZ");
         }

@@ -20,7 +20,7 @@ namespace Lornevia.ViewManagement.ProcessProxy.Utils
             {
  
                 object service = null;
-                Guid serviceGuid = (typeof(TService)).GUID;
+                Guid serviceGuid = typeof(TService).GUID;
                 IObjectServiceProvider provider = (IObjectServiceProvider)parameterServer;
                 provider.QueryService(ref serviceGuid, out service);
 
