@@ -129,14 +129,14 @@ namespace Lornevia.ViewManagement.ProcessProxy
             {
                 try
                 {
-                    List<string> newCheck = new List<string>(list);
-                    if (!newCheck.SequenceEqual(_availableProfiles)) //at the start, this will be true because we set the available profiles as a new list that is empty
+                    List<string> newProfiles = new List<string>(list);
+                    if (!newProfiles.SequenceEqual(_availableProfiles)) //at the start, this will be true because we set the available profiles as a new list that is empty
                     {
                         eventsubmit = true;
                     }
-                    List<string> diff = _availableProfiles.Except(newCheck).ToList();
+                    List<string> diff = _availableProfiles.Except(newProfiles).ToList();
                     diff.ForEach(CloseSubscription);
-                    _availableProfiles = new List<string>(newCheck);
+                    _availableProfiles = new List<string>(newProfiles);
                 }
                 catch (Exception e)
                 {
